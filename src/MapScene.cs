@@ -91,7 +91,7 @@ public class MapScene : BaseScene
     /// </summary>
     public void initText()
     {
-        if (gameManager.SETTING_LANGUAGE != "en")
+        if (gameManager.SETTING_LANGUAGE != "gb")
         {
             // These language branches only swap fonts, so the secondary font must already be
             // loaded for the current language before this runs.
