@@ -21,14 +21,14 @@ public class MapScene : BaseScene
     private float mouseSensitivity = 0.01f;
     private Vector3 lastPosition;
     private bool levelSelectionOpened;
-    private float yCameraOffset;
+    private float xCameraOffset;
 
     private void Awake()
     {
         gameManager = GameManager.getInstance;
         // Horizontal slack for the camera clamp, shrinking as the screen widens: with a half width
         // of 4.8 the offset is 1.6, so x may range from -1.6 to 9.2.
-        yCameraOffset = 6.4f - GameManager.getInstance.screenHalfWidth;
+        xCameraOffset = 6.4f - gameManager.screenHalfWidth;
         initText();
         adjustBackButton();
     }
@@ -45,7 +45,7 @@ public class MapScene : BaseScene
     void LateUpdate()
     {
         Vector3 pos = transform.position;
-        pos.x = Mathf.Clamp(pos.x, -yCameraOffset, 7.6f + yCameraOffset);
+        pos.x = Mathf.Clamp(pos.x, -xCameraOffset, 7.6f + xCameraOffset);
         pos.y = Mathf.Clamp(pos.y, 0f, 3f);
         transform.position = pos;
     }
