@@ -202,9 +202,8 @@ public class MapScene : BaseScene
                 lastPosition = Input.mousePosition;
                 Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 Vector2 touchPos = new Vector2(point.x, point.y);
-                Vector2 rayOrigin = Vector2.zero;
                 // A zero direction makes the ray a point test at the touch position.
-                RaycastHit2D hit = Physics2D.Raycast(touchPos, rayOrigin);
+                RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero);
                 if (hit.collider != null)
                 {
                     switch (hit.collider.name)
@@ -254,8 +253,7 @@ public class MapScene : BaseScene
 
                 Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 Vector2 touchPos = new Vector2(point.x, point.y);
-                Vector2 rayOrigin = Vector2.zero;
-                RaycastHit2D hit = Physics2D.Raycast(touchPos, rayOrigin);
+                RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero);
                 if (hit.collider == null)
                 {
                     var delta = Input.mousePosition - lastPosition;
@@ -276,8 +274,7 @@ public class MapScene : BaseScene
                 {
                     Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                     Vector2 touchPos = new Vector2(point.x, point.y);
-                    Vector2 rayOrigin = Vector2.zero;
-                    RaycastHit2D hit = Physics2D.Raycast(touchPos, rayOrigin);
+                    RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero);
                     if (hit.collider != null)
                     {
                         switch (hit.collider.name)
@@ -325,8 +322,7 @@ public class MapScene : BaseScene
                 lastPosition = Input.mousePosition;
                 Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 Vector2 touchPos = new Vector2(point.x, point.y);
-                Vector2 rayOrigin = Vector2.zero;
-                RaycastHit2D hit = Physics2D.Raycast(touchPos, rayOrigin);
+                RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero);
                 if (hit.collider != null)
                 {
                     if (!popup.activeSelf)

@@ -291,8 +291,7 @@ public class MenuScene : BaseScene
         {
             Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             Vector2 touchPos = new Vector2(point.x, point.y);
-            Vector2 rayOrigin = Vector2.zero;
-            RaycastHit2D hit = Physics2D.Raycast(touchPos, rayOrigin);
+            RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero);
             // While credits are shown, any tap just closes them and nothing underneath is
             // triggered.
             if (creditsVisible)
@@ -352,11 +351,10 @@ public class MenuScene : BaseScene
         {
             Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             Vector2 touchPos = new Vector2(point.x, point.y);
-            Vector2 rayOrigin = Vector2.zero;
             // Any release clears the pressed look of play, even when the pointer left the button
             // before releasing.
             playButtonPressed = false;
-            RaycastHit2D hit = Physics2D.Raycast(touchPos, rayOrigin);
+            RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero);
             if (hit.collider != null)
             {
                 switch (hit.collider.gameObject.name)
