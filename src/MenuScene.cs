@@ -158,8 +158,8 @@ public class MenuScene : BaseScene
     }
 
     /// <summary>
-    /// Show languages selection this bar on the left. Called when language is not set yet. You can't exit it without
-    /// selecting language. 
+    /// Shows the languages selection bar on the left. Called when language is not set yet. You can't exit it without
+    /// selecting language.
     /// </summary>
     public void forceLanguagesWindowDisplayed()
     {
@@ -168,7 +168,7 @@ public class MenuScene : BaseScene
     }
 
     /// <summary>
-    /// Shows and hide languages selection bar on the left.
+    /// Shows and hides languages selection bar on the left.
     /// </summary>
     /// <param name="displayed">Determines should bar be displayed or hidden.</param>
     private void setLanguagesBarDisplayed(bool displayed)
@@ -201,7 +201,7 @@ public class MenuScene : BaseScene
     }
 
     /// <summary>
-    /// Arranges setting buttons when map is loaded.
+    /// Arranges setting buttons when menu is loaded.
     /// </summary>
     private void prepareSettingButtons()
     {
